@@ -37,7 +37,7 @@ public class PhysicSettings : ScriptableObject
 
         // Brings the angle into (-180, 180]: 350 becomes -10, so the torque turns it the short way
         // back to level.
-        targetAngle %= 360;
+        targetAngle = (targetAngle % 360 + 360) % 360;
         targetAngle = targetAngle > 180 ? targetAngle - 360: targetAngle;
 
         rb.AddTorque(levelingForce * Time.deltaTime * -Mathf.Sign(targetAngle));
