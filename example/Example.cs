@@ -81,10 +81,10 @@ public static class Example
         return node.GetComponent<T>() ?? node.AddComponent<T>();
     }
 
-    static CircleCollider2D Collide(Component on, string tag, float radius)
+    static Collider2D Collide(Component on, string tag, float radius)
     {
         on.gameObject.tag = tag;
-        var collider = on.gameObject.AddComponent<CircleCollider2D>();
+        var collider = on.gameObject.AddComponent<Collider2D>();
         collider.radius = radius;
         return collider;
     }

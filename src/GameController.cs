@@ -217,6 +217,7 @@ public class GameController : MonoBehaviour
     void OnDestroy()
     {
         controls.Disable();
+        InputUser.onUnpairedDeviceUsed -= InputUser_onUnpairedDeviceUsed;
         leftHalf.OnDestroy();
         rightHalf.OnDestroy();
     }

@@ -1,5 +1,5 @@
-// Stand-ins for the Unity engine (Engine is its player loop; plain 2D physics), its Input System package (devices,
-// actions bound by path, users; an event acts at once) and the DOTween library.
+// Stand-ins for the Unity engine (Engine is its player loop), its Input System package (an event acts at once) and
+// the DOTween library.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -151,8 +151,6 @@ namespace UnityEngine
         internal bool Meets(Vector3 point, float otherRadius) => (point - transform.position).magnitude <= radius + otherRadius;
     }
 
-    public class CircleCollider2D : Collider2D { }
-
     public class Joint2D : Behaviour
     {
         public Rigidbody2D connectedBody;
@@ -296,7 +294,7 @@ namespace UnityEngine.InputSystem
         bool active;
         public event Action<CallbackContext> performed, canceled;
 
-        public InputAction(string name = null, string binding = null) => this.binding = binding;
+        public InputAction(string binding) => this.binding = binding;
         public void Enable() { Disable(); enabledActions.Add(this); }
         public void Disable() => enabledActions.Remove(this);
 

@@ -22,7 +22,7 @@ public class GameTests
         Example.Start(3, twoPlayers: true);
         Assert.Equal("0,0 1,0 0,1 0,0", Inputs("pad 0 leftStick 1 0", "pad 1 rightStick 0 1", "pad 2 leftStick 1 1", "pad 2 rightStick 1 1"));
         Example.Start(1, twoPlayers: true);
-        Assert.Equal("0,0 0,0 0,0 1,0", Inputs("add", "pad 1 rightStick 0 1", "pad 1 buttonSouth 1", "pad 1 leftStick 1 0"));
+        Assert.Equal(("0,0 0,0 0,0 1,0", 0), (Inputs("pad 0 start 1", "add", "pad 1 rightStick 0 1", "pad 1 buttonSouth 1", "pad 1 leftStick 1 0"), UnityEngine.InputSystem.Users.InputUser.listenForUnpairedDeviceActivity));
     }
 
     [Theory]
