@@ -33,11 +33,11 @@ public class Pincher : MonoBehaviour
             if (holding == false) {
                 holding = true;
 
-                var cols = Physics2D.OverlapCircle(pinchPoint.position, 0.1f);
+                var collider = Physics2D.OverlapCircle(pinchPoint.position, 0.1f);
 
-                if (cols != null)
+                if (collider != null)
                 {
-                    var root = cols.attachedRigidbody;
+                    var root = collider.attachedRigidbody;
 
                     if (root != null)
                     {
@@ -60,12 +60,7 @@ public class Pincher : MonoBehaviour
         // Maps 0..1 onto angleLimits; the two jaws turn by opposite angles.
         float angle = v.Map(0, 1, angleLimits.x, angleLimits.y);
 
-        var q1 = Quaternion.Euler(0, 0, angle);
-        var q2 = Quaternion.Euler(0, 0, -angle);
-
-        
-
-        left.localRotation = q1;
-        right.localRotation= q2;
+        left.localRotation = Quaternion.Euler(0, 0, angle);
+        right.localRotation = Quaternion.Euler(0, 0, -angle);
     }
 }
