@@ -240,7 +240,7 @@ public class GameController : MonoBehaviour
 
         // Only button presses count as joining, so stick drift on an idle pad does not claim a
         // slot.
-        if (control is ButtonControl buttonControl)
+        if (control is ButtonControl)
         {
             Debug.Log("Unpaired device detected" + control.device.displayName + ", activity count: " + InputUser.listenForUnpairedDeviceActivity);
             AssignDeviceControl(control.device);
