@@ -33,13 +33,13 @@ public class PhysicSettings : ScriptableObject
 
         relativeJoint.maxTorque = levelingForce;
 
-        var targetAngle = rb.rotation;
+        var angle = rb.rotation;
 
         // Brings the angle into (-180, 180]: 350 becomes -10, so the torque turns it the short way
         // back to level.
-        targetAngle = (targetAngle % 360 + 360) % 360;
-        targetAngle = targetAngle > 180 ? targetAngle - 360: targetAngle;
+        angle = (angle % 360 + 360) % 360;
+        angle = angle > 180 ? angle - 360: angle;
 
-        rb.AddTorque(levelingForce * Time.deltaTime * -Mathf.Sign(targetAngle));
+        rb.AddTorque(levelingForce * Time.deltaTime * -Mathf.Sign(angle));
     }
 }
