@@ -27,7 +27,7 @@ public class Pearl : MonoBehaviour
     {
         // Growth compounds with size, so the glow speeds up until it passes 1000.
         if (won && glow.localScale.x < 1000) {
-            glow.localScale += Vector3.one * 1 * Time.deltaTime;
+            glow.localScale += Vector3.one * Time.deltaTime;
             glow.localScale *= 1 +glow.localScale.x * Time.deltaTime;
         }
     }
