@@ -104,25 +104,25 @@ public static class Example
 
     public static void Run(string line)
     {
-        var word = (line + " ").Split(' ');
-        int frames = int.TryParse(word[0], out int count) ? count : word[0] == "pad" ? 1 : 0;
-        if (word[0] == "pad")
+        var words = (line + " ").Split(' ');
+        int frames = int.TryParse(words[0], out int count) ? count : words[0] == "pad" ? 1 : 0;
+        if (words[0] == "pad")
         {
-            var control = InputSystem.devices.OfType<Gamepad>().ElementAt(int.Parse(word[1]))[word[2]];
-            InputSystem.QueueDeltaStateEvent(control, word.Length > 5 ? new Vector2(float.Parse(word[3]), float.Parse(word[4])) : (object)float.Parse(word[3]));
+            var control = InputSystem.devices.OfType<Gamepad>().ElementAt(int.Parse(words[1]))[words[2]];
+            InputSystem.QueueDeltaStateEvent(control, words.Length > 5 ? new Vector2(float.Parse(words[3]), float.Parse(words[4])) : (object)float.Parse(words[3]));
         }
-        if (word[0] == "key")
+        if (words[0] == "key")
         {
-            var key = Keyboard.current[Enum.Parse<Key>(word[1])];
+            var key = Keyboard.current[Enum.Parse<Key>(words[1])];
             InputSystem.QueueDeltaStateEvent(key, 1f);
             Engine.Frame(1 / 60f);
             InputSystem.QueueDeltaStateEvent(key, 0f);
         }
-        if (word[0] == "add") InputSystem.AddDevice<Gamepad>();
-        if (word[0] == "menu")
+        if (words[0] == "add") InputSystem.AddDevice<Gamepad>();
+        if (words[0] == "menu")
             foreach (var behaviour in Object.FindObjectsOfType<MonoBehaviour>())
                 foreach (var method in behaviour.GetType().GetMethods(Any | BindingFlags.Instance))
-                    if (method.GetCustomAttribute<ContextMenu>()?.menuItem == word[1]) method.Invoke(behaviour, null);
+                    if (method.GetCustomAttribute<ContextMenu>()?.menuItem == words[1]) method.Invoke(behaviour, null);
         for (; frames > 0; frames--) Engine.Frame(1 / 60f);
     }
 
